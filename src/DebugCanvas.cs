@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DebugCanvas : MonoBehaviour
+{
+    void Start()
+    {
+    }
+
+    void Update()
+    {
+    }
+}
