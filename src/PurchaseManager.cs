@@ -30,6 +30,7 @@ public class PurchaseManager: MonoBehaviour, IStoreListener
         {
             BuyButton.onClick.AddListener(BuyConsumable);
         }
+        RestoreButton.onClick.AddListener(RestorePurchases);
 
         if (_mStoreController == null) {
             InitializePurchasing ();
