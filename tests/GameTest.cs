@@ -23,7 +23,16 @@ public abstract class GameTest
         Engine.RunFrames(2);
     }
 
-    protected static T Add<T>(string name, Vector2 position) where T : Component, new()
+    protected static void Seconds(float seconds) => Engine.RunFrames((int)Math.Round(seconds / 0.02f));
+
+    // The global object, made on first use, brings the sound manager with it.
+    protected static SoundManager Sound()
+    {
+        Assert.NotNull(GameGlobal.instance);
+        return SoundManager.instance;
+    }
+
+    protected static T Add<T>(string name, Vector2 position = default) where T : Component, new()
     {
         var o = new GameObject(name);
         o.transform.position = position;
