@@ -279,7 +279,7 @@ namespace UnityEngine
             Object asset = Path.GetExtension(file) switch
             {
                 ".txt" => new TextAsset { text = File.ReadAllText(file) },
-                ".prefab" => Prefab(name, File.ReadAllLines(file)),
+                ".prefab" => Prefab(File.ReadAllLines(file)),
                 _ => new AudioClip()
             };
             asset.name = name;
@@ -288,7 +288,7 @@ namespace UnityEngine
 
         // A prefab file: the object's name, its tag, then one line a component: its type and
         // member=value pairs, where a component member takes the index of a component listed here.
-        static GameObject Prefab(string name, string[] lines)
+        static GameObject Prefab(string[] lines)
         {
             var prefab = new GameObject(lines[0], true) { tag = lines[1] };
             var listed = new List<Component>();
@@ -476,9 +476,6 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
         public float w;
 
         public static Quaternion identity => new Quaternion { w = 1f };

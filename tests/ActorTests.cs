@@ -11,7 +11,7 @@ public class ActorTests : GameTest
 
     public ActorTests()
     {
-        _ = GameGlobal.instance;
+        Sound();
     }
 
     [Fact]
