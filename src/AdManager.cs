@@ -24,6 +24,8 @@ public class AdManager : MonoBehaviour
 
     private bool _rewardedFromAdmob;
 
+    private EventHandler<EventArgs> _onAdRewarded, _onAdFailedToLoad, _onAdClosed, _onAdLeavingApplication;
+
     /// <summary>
     /// Reachability is sampled only once, here, and both Show methods rely on this cached flag.
     /// IsAdmobShow and IsRewardShow must be set before Start, since they pick which single ad kind
@@ -120,8 +122,8 @@ public class AdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Closing, failing to load and leaving the app all report here, so one ad can invoke the
-    /// callback more than once.
+    /// Closing and leaving the app both report here, so one ad can invoke the callback more than
+    /// once. A failed load reports nothing: ShowReward then finds no ad and reports false.
     /// </summary>
     private void HandleRewardAd()
     {
@@ -147,31 +149,44 @@ public class AdManager : MonoBehaviour
     {
         _rewardBasedVideoAd = RewardBasedVideoAd.Instance;
 
-        _rewardBasedVideoAd.OnAdRewarded += (sender, e) =>
+        _rewardBasedVideoAd.OnAdRewarded += _onAdRewarded = (sender, e) =>
         {
             Debug.Log("AdMob: Video completed");
             _rewardedFromAdmob = true;
         };
 
-        _rewardBasedVideoAd.OnAdFailedToLoad += (sender, e) =>
+        _rewardBasedVideoAd.OnAdFailedToLoad += _onAdFailedToLoad = (sender, e) =>
         {
             Debug.Log("AdMob: Video fail to load");
-            HandleRewardAd();
         };
 
-        _rewardBasedVideoAd.OnAdClosed += (sender, e) =>
+        _rewardBasedVideoAd.OnAdClosed += _onAdClosed = (sender, e) =>
         {
             Debug.Log("AdMob: Video closed");
             HandleRewardAd();
         };
 
-        _rewardBasedVideoAd.OnAdLeavingApplication += (sender, e) =>
+        _rewardBasedVideoAd.OnAdLeavingApplication += _onAdLeavingApplication = (sender, e) =>
         {
             Debug.Log("AdMob: Video app close");
             HandleRewardAd();
         };
 
         _rewardBasedVideoAd.LoadAd(CreateAdmobRequest(), AdMobRewardId);
+    }
+
+    /// <summary>
+    /// The reward ad is shared by every scene, so each manager takes its handlers off it here.
+    /// </summary>
+    private void OnDestroy()
+    {
+        if (_rewardBasedVideoAd != null)
+        {
+            _rewardBasedVideoAd.OnAdRewarded -= _onAdRewarded;
+            _rewardBasedVideoAd.OnAdFailedToLoad -= _onAdFailedToLoad;
+            _rewardBasedVideoAd.OnAdClosed -= _onAdClosed;
+            _rewardBasedVideoAd.OnAdLeavingApplication -= _onAdLeavingApplication;
+        }
     }
 
     private void InitAdMobInterstitial()

@@ -15,7 +15,7 @@ public class RateUsManager : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        _href = _androidHref;
+        _href = Application.platform == RuntimePlatform.IPhonePlayer ? _iosHref : _androidHref;
         gameObject.GetComponent<Canvas>().worldCamera = Camera.main;
         Time.timeScale = 0f;
 

@@ -19,6 +19,11 @@ public class SoundManager : MonoBehaviour
             instance = this;
             DontDestroyOnLoad(this.gameObject);
         }
+        else
+        {
+            Destroy(gameObject);
+            return;
+        }
 
         Dictionary<int, string> musicPerScenes = new Dictionary<int, string>
         {

@@ -13,13 +13,14 @@ public class StoryManager : MonoBehaviour
 
     private void Awake()
     {
-        // Skip and the auto-advance from OnLastSlide both route through GoToScene, so the scene
-        // can be requested twice if both fire.
+        // Skip and the auto-advance from OnLastSlide both route through GoToScene, which cancels
+        // a pending auto-advance.
         SkipButton.onClick.AddListener(GoToScene);    
     }
 
     void GoToScene()
     {
+        CancelInvoke("GoToScene");
         SkipButton.gameObject.SetActive(false);
         ProgressIcon.SetActive(true);
         StartCoroutine(LoadSceneAsync());

@@ -24,6 +24,7 @@ public class TutorManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
+        _currentPhase = GameGlobal.instance.TutorPhase;
         // Phases 4 and 5 only restore the wall offset here (10, then 10+40=50) instead of
         // replaying their text.
         if (GameGlobal.instance.TutorPhase == 3) LoadPhase_3();

@@ -1,5 +1,6 @@
-// Stand-in for the AdMob ad service (GoogleMobileAds.Api). No network: an ad loads at once, a
-// rewarded video plays to the end, and shown interstitials are counted for a caller to read.
+// Stand-in for the AdMob ad service (GoogleMobileAds.Api). No network: an ad loads at once (a test
+// may leave the reward ad unfilled), a rewarded video plays to the end, and shown interstitials are
+// counted for a caller to read.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -37,7 +38,20 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        public void LoadAd(AdRequest request, string adUnitId) => loaded = true;
+        // A test's own call may leave no ad to give; the load then fails.
+        public bool NoFill;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            if (NoFill)
+            {
+                OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                loaded = true;
+            }
+        }
 
         public bool IsLoaded() => loaded;
 

@@ -155,9 +155,11 @@ public class SoundTests : GameTest
         Assert.Equal(("beach", true), (sound.musicSource.clip.name, sound.musicSource.isPlaying));
         Assert.Equal(("beach", true), (sound.BackgroundSource.clip.name, sound.BackgroundSource.isPlaying));
 
-        LoadScene("scenes/SelectLevel", 1, () => { });
+        SoundManager duplicate = null;
+        LoadScene("scenes/SelectLevel", 1, () => duplicate = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("prefabs/SoundManager"))).GetComponent<SoundManager>());
         Assert.Equal("main", sound.musicSource.clip.name);
         Assert.False(sound.BackgroundSource.isPlaying);
+        Assert.False(duplicate.musicSource.isPlaying);
     }
 
     [Fact]
@@ -261,6 +263,8 @@ public class DeathTests : GameTest
     [Fact]
     public void DieMenuPausesAndReloadsWithoutCheckpointWhenNothingIsPressed()
     {
+        // No reward ad is to be had; that alone must not drop the checkpoint.
+        RewardBasedVideoAd.Instance.NoFill = true;
         GameGlobal.instance.LastCheckPointPosition = new Vector2(4f, 1f);
         Level(5);
         Assert.False(Reloads(2.9f, true));
@@ -273,8 +277,12 @@ public class DeathTests : GameTest
     {
         GameGlobal.instance.LastCheckPointPosition = new Vector2(4f, 1f);
         Level(5);
+        Level(5);
+        bool adMobShow = GameGlobal.instance.AdMobShow;
         Assert.False(Reloads(0.1f, true));
         dieManager.DieMenu.GetComponentInChildren<Button>().onClick.Invoke();
+        // Only the loaded level's manager hears the ad, so the flag turns once.
+        Assert.NotEqual(adMobShow, GameGlobal.instance.AdMobShow);
         Assert.Equal("Loading the ad...\nPlease wait", dieManager.DieMenu.GetComponentInChildren<Text>().text);
         Assert.False(Reloads(5.8f, true));
         Assert.True(Reloads(0.2f, true));
@@ -482,6 +490,7 @@ public class TutorTests : GameTest
         tutor.UnvisibleWall = new GameObject("Wall");
         new GameObject("phase_0_p").transform.position = new Vector2(1f, 2f);
         new GameObject("phase_3_p").transform.position = new Vector2(30f, 2f);
+        new GameObject("phase_5_p").transform.position = new Vector2(50f, 2f);
         return tutor;
     }
 
@@ -542,6 +551,7 @@ public class TutorTests : GameTest
     {
         Load(5);
         Assert.Equal(50f, Wall);
+        Assert.Equal(new Vector3(50f, 2f, 0f).ToString(), tutor.GetStartPosition().ToString());
         Load(3);
         Seconds(6.1f);
         Assert.Equal((Says("tutor_phase_3"), 10f), (Typed, Wall));
