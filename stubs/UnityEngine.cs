@@ -90,7 +90,7 @@ namespace UnityEngine
             components.Add(component);
             if (component is MonoBehaviour behaviour && !template)
             {
-                Engine.Added(behaviour);
+                Engine.TryAwake(behaviour);
             }
             return component;
         }
