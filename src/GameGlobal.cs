@@ -72,7 +72,7 @@ public class GameGlobal : MonoBehaviour
         return (levelScore + hinkals) * 10;
     }
 
-    public void ComputeArchievements()
+    public void ComputeAchievements()
     {
         if (openedLevels > 3)
         {
@@ -112,10 +112,10 @@ public class GameGlobal : MonoBehaviour
         }
     }
 
-    private void UnlockAchievements(string archivevementId)
+    private void UnlockAchievements(string achievementId)
     {
-        Social.ReportProgress(archivevementId, 100d, (bool success) => {
-            Debug.Log("send archivevementId - " + archivevementId + ":" + success);
+        Social.ReportProgress(achievementId, 100d, (bool success) => {
+            Debug.Log("send achievementId - " + achievementId + ":" + success);
         });
     }
 
@@ -128,7 +128,7 @@ public class GameGlobal : MonoBehaviour
                 Social.ReportScore(GetScores(), leaderboardId, (bool posted) => {
                     Debug.Log("posted to leaderboard:" + posted.ToString());
                 });
-                ComputeArchievements();
+                ComputeAchievements();
             }
         });
     }
@@ -172,7 +172,7 @@ public class GameGlobal : MonoBehaviour
         }
     }
 
-    public void loadLangauge()
+    public void loadLanguage()
     {
         if (firstRun)
         {

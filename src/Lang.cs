@@ -29,7 +29,7 @@ public class Lang : MonoBehaviour
         {
             _instance = this;
             DontDestroyOnLoad(gameObject);
-            GameGlobal.instance.loadLangauge();
+            GameGlobal.instance.loadLanguage();
         }
     }
 

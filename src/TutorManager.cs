@@ -18,7 +18,7 @@ public class TutorManager : MonoBehaviour
 
     private void Awake()
     {
-        GameGlobal.instance.loadLangauge();
+        GameGlobal.instance.loadLanguage();
     }
 
     // Start is called before the first frame update
