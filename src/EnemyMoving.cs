@@ -142,18 +142,18 @@ public class EnemyMoving : MonoBehaviour
         Debug.DrawLine(transform.position, wallCheck);
 
         // Луч для стычки
-        RaycastHit2D wallInfo2 = Physics2D.Linecast(transform.position, wallCheck);
-        if (wallInfo2)
+        RaycastHit2D wallInfo = Physics2D.Linecast(transform.position, wallCheck);
+        if (wallInfo)
         {
             // A hit on the player neither turns the walker nor updates findWall, which keeps its
             // previous value.
-            if (wallInfo2.collider.name != "Gocha")
+            if (wallInfo.collider.name != "Gocha")
             {
                 if (changeDirOnFindWall)
                 {
                     // The 0.4 s cooldown stops the walker flipping every step while it is still
                     // touching the wall.
-                    if (Time.time - timeOfLastChangeDir > (0.4))
+                    if (Time.time - timeOfLastChangeDir > 0.4)
                     {
                         direction *= -1;
                         timeOfLastChangeDir = Time.time;

@@ -3,20 +3,20 @@ using UnityEngine.UI;
 
 public class TranslateUIText : MonoBehaviour
 {
-    private string init_text;
+    private string initText;
 
     private void Awake()
     {
-        Text Text = gameObject.GetComponent<Text>();
+        Text text = gameObject.GetComponent<Text>();
         // The label's editor text is the lookup key, kept so fill can be called again after a
         // language change.
-        init_text = Text.text;
+        initText = text.text;
         fill();
     }
 
     public void fill()
     {
-        Text Text = gameObject.GetComponent<Text>();
-        Text.text = Lang.instance.t[init_text];
+        Text text = gameObject.GetComponent<Text>();
+        text.text = Lang.instance.t[initText];
     }
 }
