@@ -135,8 +135,7 @@ public class AdManager : MonoBehaviour
     /// </summary>
     private void HandleRewardAd(ShowResult result)
     {
-        var success = result == ShowResult.Finished;
-        RewardCallback(success);
+        RewardCallback(result == ShowResult.Finished);
     }
 
     private void InitUnityAd()
@@ -198,8 +197,6 @@ public class AdManager : MonoBehaviour
 
     private AdRequest CreateAdmobRequest()
     {
-        var adRequest = new AdRequest.Builder();
-
-        return adRequest.Build();
+        return new AdRequest.Builder().Build();
     }
 }

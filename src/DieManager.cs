@@ -22,8 +22,8 @@ public class DieManager : MonoBehaviour
     private void Awake()
     {
         _gochaController = GameObject.Find("Gocha").GetComponent<GochaController>();
-        _dieMenuButton = DieMenu.gameObject.GetComponentInChildren<Button>();
-        _dieMenuText = DieMenu.gameObject.GetComponentInChildren<Text>();
+        _dieMenuButton = DieMenu.GetComponentInChildren<Button>();
+        _dieMenuText = DieMenu.GetComponentInChildren<Text>();
 
         _dieMenuButton.gameObject.SetActive(true);
 
@@ -103,7 +103,7 @@ public class DieManager : MonoBehaviour
         _dieMenuText.text = Lang.instance.t["loading_ad"];
 
         _dieMenuText.fontSize = 25;
-        _dieMenuText.rectTransform.anchoredPosition = new Vector2(0, 0);
+        _dieMenuText.rectTransform.anchoredPosition = Vector2.zero;
 
         // Cancels the pending 3 s reload that would clear the checkpoint. The 6 s reload keeps it
         // unless the ad reports no reward first.

@@ -143,7 +143,7 @@ public class GameGlobal : MonoBehaviour
         Save();
 
         int nextLevel = currentLevel + 1;
-        instance.LastCheckPointPosition = default(Vector2);
+        LastCheckPointPosition = Vector2.zero;
         currentLevel = nextLevel;
 
         switch (nextLevel)
@@ -249,7 +249,7 @@ public class GameGlobal : MonoBehaviour
             takenHinkals = data.takenHinkals;
             IsPro = data.IsPro;
             IsCheatedPro = data.IsCheatedPro;
-            RatedUs = data.GetType().GetProperty("RateUs") == null && data.RatedUs;
+            RatedUs = data.RatedUs;
         }
     }
 }

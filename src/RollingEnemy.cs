@@ -20,8 +20,7 @@ public class RollingEnemy : MonoBehaviour
 	{
 		if(collider.name == "Gocha")
 		{
-            var component = gameObject.GetComponent<EdgeCollider2D>();
-            Destroy(component);
+            Destroy(gameObject.GetComponent<EdgeCollider2D>());
 
             rb2d.bodyType = RigidbodyType2D.Dynamic;
             timeForLife = Time.time + LIFE_PERIOD;
